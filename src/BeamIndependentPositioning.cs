@@ -220,6 +220,25 @@ namespace Rendario.Applications.SAL.Positioning
 
         public void MoveAsync(Position position, PositioningMoveMode positioningMoveMode, PositioningCoordinateSystem cs)
         {
+            switch (beamtype)
+            {
+                case BeamType.Electron:
+                    ebeamPositioning.MoveAsync(position, positioningMoveMode, cs);
+                    break;
+
+                case BeamType.Ion:
+                    ibeamPositioning.MoveAsync(position, positioningMoveMode, cs);
+                    break;
+
+                case BeamType.Infrared:
+                    infraredbeamPositioning.MoveAsync(position, positioningMoveMode, cs);
+                    break;
+
+                default:
+                    throw new SALException("Not supported");
+            }
+
+            OnStageMoved();
         }
 
         internal void TiltEucentric(Angle tiltAngle, PositioningMoveMode positioningMoveMode)

@@ -96,6 +96,18 @@ namespace Rendario.Applications.SAL.Positioning.Tests
         }
 
         [Fact]
+        public void MoveAsync_ReachesThePositionThatMoveWouldReach()
+        {
+            var group = Host.Start();
+            Host.SetRaw(1, 1, 1);
+            group.PositioningBeam = BeamType.Ion;
+
+            group.MoveAsync(new Position { X = Host.Mm(2), Z = Host.Mm(3) }, PositioningMoveMode.Absolute, PositioningCoordinateSystem.Normal);
+
+            Host.AssertAt(group.RawPosition, 2, 0, 18);
+        }
+
+        [Fact]
         public void MoveWithABeam_MovesWithThatBeamAndRestoresTheSelectedOne()
         {
             var group = Host.Start();
