@@ -118,11 +118,18 @@ namespace Rendario.Applications.SAL.Positioning
 
         public bool IsCurrentPositionInPrecisionRange(Position requestedPosition, PositioningCoordinateSystem coordinateSystem, Position precisionThreshold, out Position currentPosition)
         {            
-            // Always reports the position as in range, with a default currentPosition, whatever
-            // the arguments.
-            bool result = true;
-            currentPosition = default(Position);
-            return result;
+            // The error of each axis is the current value less the requested one.
+            currentPosition = GetPosition(coordinateSystem);
+            Position positionError = new Position
+                {
+                    X = currentPosition.X - requestedPosition.X,
+                    Y = currentPosition.Y - requestedPosition.Y,
+                    Z = currentPosition.Z - requestedPosition.Z,
+                    R = currentPosition.R - requestedPosition.R,
+                    AT = currentPosition.AT - requestedPosition.AT,
+                    BT = currentPosition.BT - requestedPosition.BT
+                };
+            return IsErrorAcceptable(positionError, precisionThreshold);
         }
 
         /// <summary>
@@ -162,8 +169,9 @@ namespace Rendario.Applications.SAL.Positioning
         private static bool IsAngleErrorAcceptable(double angleError, double anglePrecisionThreshold)
         {
             double errorThreshold;
-            // Errors above pi are measured the short way round the circle. Example: an error of
-            // 1.9*pi counts as 0.1*pi.
+            // The sign is ignored, and errors above pi are measured the short way round the
+            // circle. Example: an error of 1.9*pi or -1.9*pi counts as 0.1*pi.
+            angleError = Math.Abs(angleError);
             if (angleError > Math.PI)
             {
                 errorThreshold = 2 * Math.PI - angleError;

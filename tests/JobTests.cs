@@ -145,6 +145,22 @@ namespace Rendario.Applications.SAL.Positioning.Tests
         }
 
         [Fact]
+        public void PrecisionRange_HoldsWhenTheThresholdAxesOfTheCurrentBeamAreWithinIt()
+        {
+            var group = Host.Start();
+            Host.SetRaw(10, 5, 16);
+            group.PositioningBeam = BeamType.Ion;
+            var threshold = new Position { X = Host.Mm(0.005) };
+            Position current;
+
+            Assert.True(group.IsCurrentPositionInPrecisionRange(new Position { X = Host.Mm(10.004), Y = Host.Mm(99) },
+                                                                 PositioningCoordinateSystem.Normal, threshold, out current));
+            Host.AssertAt(current, 10, 5, 1);
+            Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { X = Host.Mm(9.994) },
+                                                                  PositioningCoordinateSystem.Normal, threshold, out current));
+        }
+
+        [Fact]
         public void NotchOrientationReference_OverrideClearAndARotationRaiseTheChange()
         {
             var group = Host.Start();

@@ -78,6 +78,20 @@ namespace Rendario.Applications.SAL.Positioning.Tests
         }
 
         [Fact]
+        public void PrecisionRange_MeasuresAnglesTheShortWayAndFailsAThresholdAxisTheRequestLacks()
+        {
+            var group = Host.Start();
+            Host.SetRaw(0, 0, 0, 5);
+            var angleThreshold = new Position { R = Host.Deg(20) };
+            Position current;
+
+            Assert.True(group.IsCurrentPositionInPrecisionRange(new Position { R = Host.Deg(347) }, PositioningCoordinateSystem.Raw, angleThreshold, out current));
+            Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { R = Host.Deg(90) }, PositioningCoordinateSystem.Raw, angleThreshold, out current));
+            Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { X = Host.Mm(0) }, PositioningCoordinateSystem.Raw,
+                                                                  new Position { Y = Host.Mm(1) }, out current));
+        }
+
+        [Fact]
         public void FlipStage_RefusesOtherStageTypesAndKeepsTheStage()
         {
             var stage = Host.Start().FlipStagePositioning.Stage;
