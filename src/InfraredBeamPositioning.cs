@@ -40,8 +40,8 @@ namespace Rendario.Applications.SAL.Positioning
         }
 
         /// <summary>
-        /// Exact stage moves add to InfraredBeamHome; exact moves copy the target only for
-        /// RawEucentric; relative moves add to the raw position in any system.
+        /// Exact stage moves add to InfraredBeamHome; exact raw moves copy the target; relative
+        /// moves add to the raw position in any system.
         /// </summary>
         public override void Move(Position position, PositioningMoveMode positioningMoveMode, PositioningCoordinateSystem cs)
         {
@@ -62,11 +62,11 @@ namespace Rendario.Applications.SAL.Positioning
                     return;
                 }
             }
-            // Only RawEucentric is handled here; an exact move in RawCoordinates falls through and
-            // leaves the position unchanged.
+            // Exact moves in a system other than stage or raw fall through and leave the position
+            // unchanged.
             if (positioningMoveMode.Equals(PositioningMoveMode.Exact))
             {
-                if (cs.Equals(PositioningCoordinateSystem.RawEucentric))
+                if (cs.Equals(PositioningCoordinateSystem.RawCoordinates) || cs.Equals(PositioningCoordinateSystem.RawEucentric))
                 {
                     // Null axes keep their current raw value.
                     OfflineSimulation.RawCoordinatePosition = new Position

@@ -13,6 +13,7 @@ namespace Rendario.Applications.SAL.Positioning.Tests
         [Theory]
         [InlineData(BeamType.Electron, PositioningCoordinateSystem.Stage, 0, 0, 0)]
         [InlineData(BeamType.Ion, PositioningCoordinateSystem.Normal, 0, 0, 15)]
+        [InlineData(BeamType.Infrared, PositioningCoordinateSystem.Stage, 15, 15, 20)]
         public void AbsoluteMoves_AddTheBeamHomeInStageSystemsAndKeepUnsetAxesInRawOnes(
             BeamType beam, PositioningCoordinateSystem stageSystem, double homeX, double homeY, double homeZ)
         {
