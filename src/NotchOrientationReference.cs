@@ -81,7 +81,7 @@ namespace Rendario.Applications.SAL.Positioning
 
             // The difference is not normalized, so it lies between -360 and 360, e.g. holder 10
             // and specimen 350 give -340.
-            return new RendarioQuantities.Angle(holderAngle - specimenAngle);
+            return new RendarioQuantities.Angle(holderAngle - specimenAngle, RendarioQuantities.AngleUnit.Degree);
         }
 
         private double NormalizeAngle(double angle)

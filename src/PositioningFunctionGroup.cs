@@ -569,7 +569,7 @@ namespace Rendario.Applications.SAL.Positioning
                 // 300 degrees + 90 degrees = 390, normalized to 30.
                 Angle sampleOrientation = stageAngle + waferNotchAngle;
 
-                var ret = new Angle(NormalizeAngle(sampleOrientation.GetValue(AngleUnit.Degree)));
+                var ret = new Angle(NormalizeAngle(sampleOrientation.GetValue(AngleUnit.Degree)), AngleUnit.Degree);
 
                 return ret;
             }

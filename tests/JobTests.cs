@@ -182,6 +182,17 @@ namespace Rendario.Applications.SAL.Positioning.Tests
         }
 
         [Fact]
+        public void SampleOrientation_IsTheStageRotationPlusTheNotchWithinOneTurn()
+        {
+            var group = Host.Start();
+            Host.SetRaw(0, 0, 0, 300);
+
+            group.NotchOrientationReference.OverrideNotchOrientationReference(Host.Deg(90));
+
+            Assert.Equal(30, group.SampleOrientation.GetValue(AngleUnit.Degree), 6);
+        }
+
+        [Fact]
         public void BeamTravel_PutsTheStageUnderTheBeamAfterItsWait()
         {
             var travel = Host.Start().BeamTravel;
