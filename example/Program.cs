@@ -2,7 +2,6 @@
 // cap probe, makes one absolute move in Stage coordinates and prints where the stage stands.
 using System;
 using System.Globalization;
-using Rendario.Applications.SAL;
 using Rendario.Applications.SAL.Infrastructure;
 using Rendario.Common;
 using Rendario.Common.Quantities;

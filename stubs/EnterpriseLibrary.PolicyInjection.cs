@@ -23,9 +23,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.PolicyInjection
     {
         public TagAttribute(string tag)
         {
-            Tag = tag;
         }
-
-        public string Tag { get; private set; }
     }
 }
