@@ -128,8 +128,17 @@ namespace Rendario.Applications.SAL.Positioning
         [Obsolete]
         public Position ConvertCoordinate(BeamType beam, CoordinateSystemType systemCoordinate, Position positionToConvert)
         {
-            // Returns the input unchanged, whatever beam and coordinate system are given.
-            return positionToConvert;
+            switch(beam)
+            {
+                case BeamType.Electron:
+                    return electronBeamPositioning.ConvertCoordinate(systemCoordinate, positionToConvert);
+                case BeamType.Ion:
+                    return ionBeamPositioning.ConvertCoordinate(systemCoordinate, positionToConvert);
+                case BeamType.Infrared:
+                    return infraredBeamPositioning.ConvertCoordinate(systemCoordinate, positionToConvert);
+                default:
+                    throw new SALException("Not supported operation");
+            }
         }
         public Position ConvertCoordinate(BeamType beam, PositioningCoordinateSystem fromCoordinate, PositioningCoordinateSystem toCoordinate, Position positionToConvert)
         {

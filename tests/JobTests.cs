@@ -354,5 +354,17 @@ namespace Rendario.Applications.SAL.Positioning.Tests
             Assert.Equal(WaferType.Undefined, quarterWafer.WaferType);
             Assert.Null(quarterWafer.QuarterWaferGeometry);
         }
+
+        [Fact]
+        public void ConvertCoordinate_GoesThroughTheBeam()
+        {
+            var group = Host.Start();
+            var raw = new Position(Host.Mm(20), Host.Mm(15), Host.Mm(20), Host.Deg(0), Host.Deg(0));
+#pragma warning disable 612
+            Host.AssertAt(group.ConvertCoordinate(BeamType.Infrared, CoordinateSystemType.RawCoordinates, raw), 5, 0, 0);
+            Host.AssertAt(group.ConvertCoordinate(BeamType.Ion, CoordinateSystemType.Stage, raw), 20, 15, 5);
+            Assert.Throws<ArgumentOutOfRangeException>(() => group.ConvertCoordinate(BeamType.Electron, CoordinateSystemType.Stage, raw));
+#pragma warning restore 612
+        }
     }
 }
