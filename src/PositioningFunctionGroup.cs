@@ -775,13 +775,14 @@ namespace Rendario.Applications.SAL.Positioning
             }
         }
 
+        private SiliconWaferType waferType;
+
         [Tag("SalInterfaceMethod")]
         public SiliconWaferType WaferType
         {
-            // Setting WaferType does not call OnWaferTypeChanged, so WaferTypeChanged is never
-            // raised by this setter.
-            get;
-            set;
+            // Setting WaferType raises WaferTypeChanged with the new type.
+            get { return waferType; }
+            set { waferType = value; OnWaferTypeChanged(value); }
         }
 
         [Tag("SalInterfaceMethod")]

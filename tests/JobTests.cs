@@ -353,6 +353,12 @@ namespace Rendario.Applications.SAL.Positioning.Tests
             Assert.False(((IIsAvailable)quarterWafer).IsAvailable);
             Assert.Equal(WaferType.Undefined, quarterWafer.WaferType);
             Assert.Null(quarterWafer.QuarterWaferGeometry);
+
+            var raised = new List<SiliconWaferType>();
+            partialWafer.WaferTypeChanged += (sender, e) => raised.Add(e.Value);
+            var waferType = new SiliconWaferType(WaferShape.Real, 200);
+            partialWafer.WaferType = waferType;
+            Assert.Same(waferType, Assert.Single(raised));
         }
 
         [Fact]
