@@ -348,14 +348,18 @@ namespace Rendario.Applications.SAL.Positioning
         [Tag("SalInterfaceMethod")]
         public void Move(BeamType beamType, Position position, PositioningMoveMode positioningMoveMode, PositioningCoordinateSystem cs)
         {
-            // The previous beam is restored only if the move returns normally; an exception from
-            // Move leaves PositioningBeam switched to beamType.
+            // The previous beam is restored whether the move returns normally or throws.
             BeamType bt = PositioningBeam;
             PositioningBeam = beamType;
 
-            Move(position, positioningMoveMode, cs);
-
-            PositioningBeam = bt;
+            try
+            {
+                Move(position, positioningMoveMode, cs);
+            }
+            finally
+            {
+                PositioningBeam = bt;
+            }
         }
 
         [Tag("SalInterfaceMethod")]
@@ -366,9 +370,14 @@ namespace Rendario.Applications.SAL.Positioning
             // overridden for the duration of the call.
             PositioningBeam = beamType;
 
-            Move(moveSettings.Position, moveSettings.PositioningMoveMode, moveSettings.PositioningCoordinateSystem);
-
-            PositioningBeam = bt;
+            try
+            {
+                Move(moveSettings.Position, moveSettings.PositioningMoveMode, moveSettings.PositioningCoordinateSystem);
+            }
+            finally
+            {
+                PositioningBeam = bt;
+            }
         }
 
         public void MoveWithinImage(Point imageCoordinate)

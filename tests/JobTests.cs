@@ -125,6 +125,12 @@ namespace Rendario.Applications.SAL.Positioning.Tests
 
             Host.AssertAt(group.RawPosition, 3, 0, 0);
             Assert.Equal(BeamType.Infrared, group.PositioningBeam);
+
+            // A move that fails restores the selected beam as well.
+            Assert.Throws<SALException>(() => group.Move(BeamType.Optical, new Position { X = Host.Mm(1) }, PositioningMoveMode.Absolute, PositioningCoordinateSystem.Raw));
+            Assert.Equal(BeamType.Infrared, group.PositioningBeam);
+            Assert.Throws<SALException>(() => group.Move(BeamType.Optical, new MoveSettings { Position = new Position { X = Host.Mm(1) } }));
+            Assert.Equal(BeamType.Infrared, group.PositioningBeam);
         }
 
         [Fact]
