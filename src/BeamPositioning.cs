@@ -134,7 +134,7 @@ namespace Rendario.Applications.SAL.Positioning
 
         /// <summary>
         /// Only axes present in the threshold are checked, and checking stops at the first axis
-        /// that fails.
+        /// that fails. A missing angle error counts as a failure, as a missing distance error does.
         /// </summary>
         private static bool IsErrorAcceptable(Position positionError, Position precisionThreshold)
         {
@@ -153,15 +153,15 @@ namespace Rendario.Applications.SAL.Positioning
             }
             if (isAcceptable && precisionThreshold.HasR)
             {
-                isAcceptable = IsAngleErrorAcceptable((double)positionError.R, (double)precisionThreshold.R);
+                isAcceptable = positionError.R != null && IsAngleErrorAcceptable((double)positionError.R, (double)precisionThreshold.R);
             }
             if (isAcceptable && precisionThreshold.HasAT)
             {
-                isAcceptable = IsAngleErrorAcceptable((double)positionError.AT, (double)precisionThreshold.AT);
+                isAcceptable = positionError.AT != null && IsAngleErrorAcceptable((double)positionError.AT, (double)precisionThreshold.AT);
             }
             if (isAcceptable && precisionThreshold.HasBT) 
             {
-                isAcceptable = IsAngleErrorAcceptable((double)positionError.BT, (double)precisionThreshold.BT);
+                isAcceptable = positionError.BT != null && IsAngleErrorAcceptable((double)positionError.BT, (double)precisionThreshold.BT);
             }
             return isAcceptable;
         }

@@ -90,6 +90,7 @@ namespace Rendario.Applications.SAL.Positioning.Tests
             Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { R = Host.Deg(90) }, PositioningCoordinateSystem.Raw, angleThreshold, out current));
             Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { X = Host.Mm(0) }, PositioningCoordinateSystem.Raw,
                                                                   new Position { Y = Host.Mm(1) }, out current));
+            Assert.False(group.IsCurrentPositionInPrecisionRange(new Position { X = Host.Mm(0) }, PositioningCoordinateSystem.Raw, angleThreshold, out current));
         }
 
         [Fact]
