@@ -113,6 +113,12 @@ namespace Rendario.Applications.SAL.Positioning
             // Waits the fixed stabilize delay from the cloned settings; a value of zero or less
             // means no wait.
             WaitSettlingTime(this.positioningSettings.MotionStabilizeDelayTime);
+            // The settled position is compared with the target on the threshold's axes.
+            Position reachedPosition;
+            if (precisionThreshold != Position.Empty && !IsCurrentPositionInPrecisionRange(position, coordinateSystem, precisionThreshold, out reachedPosition))
+            {
+                throw new SALPositioningException("Position has not been reached within the requested precision");
+            }
             return result;
         }
 

@@ -71,6 +71,10 @@ namespace Rendario.Applications.SAL.Positioning.Tests
 
             MoveToRawPosition(group, new Position { X = Host.Mm(3), Y = Host.Mm(2) }, PositioningMoveMode.Absolute, threshold);
             Host.AssertAt(group.RawPosition, 3, 2, 1);
+
+            // The simulated stage has no BT axis, so a BT target is not reached within its threshold.
+            Assert.Throws<SALPositioningException>(() => MoveToRawPosition(group, new Position { X = Host.Mm(3), BT = Host.Deg(10) }, PositioningMoveMode.Absolute,
+                                                                                new Position { BT = Host.Deg(1) }));
         }
 
         private static void MoveToRawPosition(PositioningFunctionGroup group, Position position, PositioningMoveMode mode, Position threshold)
