@@ -79,9 +79,8 @@ namespace Rendario.Applications.SAL.Positioning
             holderAngle = this.NormalizeAngle(holderPosition.R.GetValue(RendarioQuantities.AngleUnit.Degree));
             specimenAngle = this.NormalizeAngle(specimenPosition.R.GetValue(RendarioQuantities.AngleUnit.Degree));
 
-            // The difference is not normalized, so it lies between -360 and 360, e.g. holder 10
-            // and specimen 350 give -340.
-            return new RendarioQuantities.Angle(holderAngle - specimenAngle, RendarioQuantities.AngleUnit.Degree);
+            // The difference is normalized into [0, 360), e.g. holder 10 and specimen 350 give 20.
+            return new RendarioQuantities.Angle(this.NormalizeAngle(holderAngle - specimenAngle), RendarioQuantities.AngleUnit.Degree);
         }
 
         private double NormalizeAngle(double angle)
