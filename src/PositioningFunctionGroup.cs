@@ -251,8 +251,8 @@ namespace Rendario.Applications.SAL.Positioning
         /// <param name="positioningMoveMode">Move mode.</param>
         /// <param name="rangeAdjustmentMode">Determines whether the whole range is available for motion.</param>
         /// <param name="precisionThreshold">Determines a precision threshold mask. Each axis will be compared to the corresponding
-        /// requested position with respect to the precision threshold: if the absolute difference is smaller than the precision
-        /// threshold, the axis will not be moved.</param>
+        /// requested position with respect to the precision threshold after the move: if the absolute difference is larger than the
+        /// precision threshold, a <see cref="SALPositioningException"/> is thrown.</param>
         /// <param name="settlingTimeUsageMode">Setting time usage mode.</param>
         /// <returns>
         /// The mask of axes, which actually will have been moved.
@@ -261,8 +261,7 @@ namespace Rendario.Applications.SAL.Positioning
         {
             try
             {
-                // The returned mask lists only the axes that will actually move; axes already
-                // within precisionThreshold are left out.
+                // Every axis of the position is moved; precisionThreshold is checked once the stage has settled.
                 return beamIndependentPositioning.MoveToRawPosition(position, positioningMoveMode, rangeAdjustmentMode, precisionThreshold, settlingTimeUsageMode);
             }
             catch (SALPositioningException ex)
