@@ -174,20 +174,19 @@ namespace Rendario.Applications.SAL.Positioning
 
         private static bool IsAngleErrorAcceptable(double angleError, double anglePrecisionThreshold)
         {
-            double errorThreshold;
+            double shortAngleError;
             // The sign is ignored, and errors above pi are measured the short way round the
             // circle. Example: an error of 1.9*pi or -1.9*pi counts as 0.1*pi.
             angleError = Math.Abs(angleError);
             if (angleError > Math.PI)
             {
-                errorThreshold = 2 * Math.PI - angleError;
+                shortAngleError = 2 * Math.PI - angleError;
             }
             else
             {
-                errorThreshold = angleError;
+                shortAngleError = angleError;
             }
-            bool result = errorThreshold <= anglePrecisionThreshold;
-            return result;
+            return shortAngleError <= anglePrecisionThreshold;
         }
 
         /// <summary>
@@ -202,8 +201,7 @@ namespace Rendario.Applications.SAL.Positioning
             }
             // The casts to double give values in meters.
             double distanceErrorInMeters = Math.Abs((double)distanceError);
-            bool result = distanceErrorInMeters <= (double)distancePrecisionThreshold;
-            return result;
+            return distanceErrorInMeters <= (double)distancePrecisionThreshold;
         }
 
         private StageAxisMask MoveToPositionStabilized(Position position, PositioningCoordinateSystem coordinateSystem, PositioningMoveMode positioningMoveMode, PositioningRangeAdjustmentMode rangeAdjustmentMode)
