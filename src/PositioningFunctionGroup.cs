@@ -100,27 +100,20 @@ namespace Rendario.Applications.SAL.Positioning
         {
             get
             {
-                BeamPositioning beamPositioning;
-
                 // Selects the per-beam positioning object from the cached beamtype, which the
                 // PositioningBeam setter keeps in sync; any value other than Electron, Ion or
                 // Infrared throws.
                 switch (beamtype)
                 {
                     case BeamType.Electron:
-                        beamPositioning = electronBeamPositioning;
-                        break;
+                        return electronBeamPositioning;
                     case BeamType.Ion:
-                        beamPositioning = ionBeamPositioning;
-                        break;
+                        return ionBeamPositioning;
                     case BeamType.Infrared:
-                        beamPositioning = infraredBeamPositioning;
-                        break;
+                        return infraredBeamPositioning;
                     default:
                         throw new SALException("Not supported operation");
                 }
-
-                return beamPositioning;
             }
         }
 
@@ -586,9 +579,7 @@ namespace Rendario.Applications.SAL.Positioning
                 // 300 degrees + 90 degrees = 390, normalized to 30.
                 Angle sampleOrientation = stageAngle + waferNotchAngle;
 
-                var ret = new Angle(NormalizeAngle(sampleOrientation.GetValue(AngleUnit.Degree)), AngleUnit.Degree);
-
-                return ret;
+                return new Angle(NormalizeAngle(sampleOrientation.GetValue(AngleUnit.Degree)), AngleUnit.Degree);
             }
         }
 
