@@ -117,9 +117,9 @@ namespace Rendario.Applications.SAL.Positioning
             this.BeamTravel = new OfflineBeamTravel();
             this.SightPositioning = new OfflineSightPositioning();
         }
-        #endregion Constructor
+        #endregion CreateObjects
 
-        #region Region <CoordinatesAndMovement>
+        #region CoordinatesAndMovement
         
         public IBeamTravel BeamTravel { get; private set; }
 
@@ -353,14 +353,14 @@ namespace Rendario.Applications.SAL.Positioning
             }
 
             public event EventHandler<SalSightBeamChangedEventArgs> SightBeamChanged;
-            private void OnStageMovedToUnderBeam(SalSightBeamChangedEventArgs bt)
+            private void OnStageMovedToUnderBeam(SalSightBeamChangedEventArgs e)
             {
                 // The delegate is copied first so a handler removed by another thread between the
                 // null check and the call cannot cause a null dereference.
                 EventHandler<SalSightBeamChangedEventArgs> temp = SightBeamChanged;
                 if (temp != null)
                 {
-                    temp(this, bt);
+                    temp(this, e);
                 }
 
             }
