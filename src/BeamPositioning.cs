@@ -140,7 +140,7 @@ namespace Rendario.Applications.SAL.Positioning
 
         /// <summary>
         /// Only axes present in the threshold are checked, and checking stops at the first axis
-        /// that fails. A missing angle error counts as a failure, as a missing distance error does.
+        /// that fails.
         /// </summary>
         private static bool IsErrorAcceptable(Position positionError, Position precisionThreshold)
         {
@@ -159,34 +159,42 @@ namespace Rendario.Applications.SAL.Positioning
             }
             if (isAcceptable && precisionThreshold.HasR)
             {
-                isAcceptable = positionError.R != null && IsAngleErrorAcceptable((double)positionError.R, (double)precisionThreshold.R);
+                isAcceptable = IsAngleErrorAcceptable(positionError.R, precisionThreshold.R);
             }
             if (isAcceptable && precisionThreshold.HasAT)
             {
-                isAcceptable = positionError.AT != null && IsAngleErrorAcceptable((double)positionError.AT, (double)precisionThreshold.AT);
+                isAcceptable = IsAngleErrorAcceptable(positionError.AT, precisionThreshold.AT);
             }
             if (isAcceptable && precisionThreshold.HasBT) 
             {
-                isAcceptable = positionError.BT != null && IsAngleErrorAcceptable((double)positionError.BT, (double)precisionThreshold.BT);
+                isAcceptable = IsAngleErrorAcceptable(positionError.BT, precisionThreshold.BT);
             }
             return isAcceptable;
         }
 
-        private static bool IsAngleErrorAcceptable(double angleError, double anglePrecisionThreshold)
+        /// <summary>
+        /// A missing angle error counts as a failure, as a missing distance error does.
+        /// </summary>
+        private static bool IsAngleErrorAcceptable(Angle angleError, Angle anglePrecisionThreshold)
         {
-            double shortAngleError;
-            // The sign is ignored, and errors above pi are measured the short way round the
-            // circle. Example: an error of 1.9*pi or -1.9*pi counts as 0.1*pi.
-            angleError = Math.Abs(angleError);
-            if (angleError > Math.PI)
+            if (angleError == null)
             {
-                shortAngleError = 2 * Math.PI - angleError;
+                return false;
+            }
+            double shortAngleError;
+            // The casts to double give values in radians. The sign is ignored, and errors above pi
+            // are measured the short way round the circle. Example: an error of 1.9*pi or -1.9*pi
+            // counts as 0.1*pi.
+            double angleErrorInRadians = Math.Abs((double)angleError);
+            if (angleErrorInRadians > Math.PI)
+            {
+                shortAngleError = 2 * Math.PI - angleErrorInRadians;
             }
             else
             {
-                shortAngleError = angleError;
+                shortAngleError = angleErrorInRadians;
             }
-            return shortAngleError <= anglePrecisionThreshold;
+            return shortAngleError <= (double)anglePrecisionThreshold;
         }
 
         /// <summary>
